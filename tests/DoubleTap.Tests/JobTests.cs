@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using Microsoft.Phone.Shell;
+using Telerik.Windows.Controls;
+using Xunit;
+
+namespace DoubleTap.Tests
+{
+    public class JobTests
+    {
+        [Fact]
+        public void StartShowsMainPageInTheDarkWithTheFlipTileAndUsage()
+        {
+            using var app = new Started();
+            var frame = ((App)Application.Current).RootFrame;
+            Assert.IsType<RadPhoneApplicationFrame>(frame);
+            Assert.Same(frame, Application.Current.RootVisual);
+            Assert.IsType<MainPage>(frame.Content);
+            Assert.Equal("Dark", ThemeManager.Theme);
+            Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
+            Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
+            Assert.Contains("usage: version 1.0, run", app.Output.ToString());
+            Assert.Contains("tile \"Nokia Lockscreen\": /Assets/FlipCycleTileSmall.png /Assets/FlipCycleTileMedium.png /Assets/FlipCycleTileLarge.png", app.Output.ToString());
+        }
+
+        [Fact]
+        public void ClockShowsTheShortTimeWithoutAmOrPm()
+        {
+            // The phone's en-US short time: .NET's own puts a narrow no-break space before AM/PM.
+            var culture = (CultureInfo)new CultureInfo("en-US").Clone();
+            culture.DateTimeFormat.ShortTimePattern = "h:mm tt";
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            var before = DateTime.Now.ToString("h:mm");
+            using var app = new Started();
+            Assert.Contains(app.Phone.Shown.Split(" at ")[0], new[] { before, DateTime.Now.ToString("h:mm") });
+            CultureInfo.DefaultThreadCurrentCulture = null;
+        }
+    }
+}
