@@ -72,11 +72,12 @@ namespace DoubleTap.Controls
         }
 
         /// <summary>
-        /// Runs back on the UI thread, so starting the DispatcherTimer here is allowed; the first
-        /// tick lands about one minute after the aligned moment.
+        /// Runs back on the UI thread, so starting the DispatcherTimer here is allowed; refreshes at
+        /// the aligned moment as a tick does, then the timer ticks on each minute after it.
         /// </summary>
         void whileWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            timer_Tick(this, EventArgs.Empty);
             timer.Start();
         }
 

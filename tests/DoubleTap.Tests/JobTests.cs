@@ -36,5 +36,14 @@ namespace DoubleTap.Tests
             Assert.Contains(app.Phone.Shown.Split(" at ")[0], new[] { before, DateTime.Now.ToString("h:mm") });
             CultureInfo.DefaultThreadCurrentCulture = null;
         }
+
+        [Fact]
+        public void AtSecondZeroTheLabelShowsTheMinuteAndMoves()
+        {
+            using var app = new Started();
+            Started.Until(() => !app.Phone.Shown.Contains("(0, 0)"), 61);
+            Assert.StartsWith(DateTime.Now.ToShortTimeString() + " at (20, ", app.Phone.Shown);
+            Assert.InRange(int.Parse(app.Phone.Shown.Split(", ")[1].Split(')')[0]), 0, 800 - 120 - 1);
+        }
     }
 }
