@@ -1,5 +1,6 @@
-// Stand-in for Microsoft.Phone and for the phone itself: the UI thread's loop and timers, the app's
-// start and close, a user's gestures, the screen as a line of text; and the Mangopollo check.
+// Stand-in for the phone itself (the UI thread's loop and timers, the app's start and close, a user's
+// gestures, the screen as a line of text), Microsoft.Phone, Mangopollo and Telerik RadControls (its
+// reports and usage go to the console): the members DoubleTap calls.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using Microsoft.Phone.Controls;
@@ -146,14 +148,13 @@ namespace Microsoft.Phone.Shell
     public class LaunchingEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs { public bool IsApplicationInstancePreserved { get; internal set; } }
+    public class ActivatedEventArgs : EventArgs { public bool IsApplicationInstancePreserved; }
 
     public class PhoneApplicationService
     {
         public PhoneApplicationService() { Current = this; }
         public static PhoneApplicationService Current { get; private set; }
-        public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
+        public IdleDetectionMode UserIdleDetectionMode, ApplicationIdleDetectionMode;
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;
         public event EventHandler<DeactivatedEventArgs> Deactivated;
@@ -178,10 +179,8 @@ namespace Microsoft.Phone.Shell
 
     public class FlipTileData
     {
-        public string Title { get; set; }
-        public Uri SmallBackgroundImage { get; set; }
-        public Uri BackgroundImage { get; set; }
-        public Uri WideBackgroundImage { get; set; }
+        public string Title;
+        public Uri SmallBackgroundImage, BackgroundImage, WideBackgroundImage;
     }
 
     public class ShellTile
@@ -199,5 +198,83 @@ namespace Mangopollo
     {
         // The stand-in phone runs Windows Phone 8.0; live tiles came with 7.10.8858.
         public static bool CanUseLiveTiles => new Version(8, 0) >= new Version(7, 10, 8858);
+    }
+}
+
+namespace Telerik.Windows.Controls.Primitives
+{
+    public class RadControl : Control
+    {
+        protected T GetTemplatePart<T>(string name, bool throwIfMissing) where T : class =>
+            FindName(name) as T ?? (throwIfMissing ? throw new KeyNotFoundException(name) : null);
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    public class RadPhoneApplicationFrame : PhoneApplicationFrame { }
+    public enum ThemeManagerOverrideOptions { None }
+
+    public static class ThemeManager
+    {
+        public static ThemeManagerOverrideOptions OverrideOptions;
+        public static string Theme { get; private set; }
+        public static void ToDarkTheme() => Theme = "Dark";
+    }
+
+    public static class ApplicationUsageHelper
+    {
+        static int runs, activations;
+        public static void Init(string version) => Console.WriteLine($"usage: version {version}, run {++runs}");
+        public static void OnApplicationActivated() => Console.WriteLine($"usage: activation {++activations}");
+    }
+
+    public class ExceptionOccurredEventArgs : EventArgs
+    {
+        public Exception Exception;
+        public bool Cancel;
+    }
+
+    public class RadDiagnostics
+    {
+        public string EmailTo;
+        public event EventHandler<ExceptionOccurredEventArgs> ExceptionOccurred;
+
+        // Reports an unhandled exception to EmailTo, unless a handler cancels, and lets the app go on.
+        public void Init() => Application.Current.UnhandledException += (sender, e) =>
+        {
+            var args = new ExceptionOccurredEventArgs { Exception = e.ExceptionObject };
+            ExceptionOccurred?.Invoke(this, args);
+            if (args.Cancel)
+                return;
+            Console.WriteLine($"report to {EmailTo}: {e.ExceptionObject.GetType().Name}: {e.ExceptionObject.Message}");
+            e.Handled = true;
+        };
+    }
+
+    public class RadFadeAnimation
+    {
+        public TimeSpan Duration;
+        public double StartOpacity, EndOpacity;
+        public CubicEase Easing;
+    }
+
+    public static class RadAnimationManager
+    {
+        // A frame each 50 ms on the UI thread; a new fade of the same element replaces the running one.
+        public static void Play(UIElement target, RadFadeAnimation animation)
+        {
+            target.Fade?.Stop();
+            var start = DateTime.Now;
+            var timer = target.Fade = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            timer.Tick += (sender, e) =>
+            {
+                var time = Math.Min(1, (DateTime.Now - start) / animation.Duration);
+                target.Opacity = animation.StartOpacity + (animation.EndOpacity - animation.StartOpacity) * animation.Easing.Ease(time);
+                if (time == 1)
+                    timer.Stop();
+            };
+            timer.Start();
+        }
     }
 }

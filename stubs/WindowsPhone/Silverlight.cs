@@ -22,7 +22,7 @@ namespace System.Windows
     {
         public Application() { Current = this; }
         public static Application Current { get; private set; }
-        public UIElement RootVisual { get; set; }
+        public UIElement RootVisual;
         public SilverlightHost Host { get; } = new SilverlightHost();
         public List<object> ApplicationLifetimeObjects { get; } = new List<object>();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
@@ -41,18 +41,18 @@ namespace System.Windows
     }
 
     public class SilverlightHost { public Settings Settings { get; } = new Settings(); }
-    public class Settings { public bool EnableFrameRateCounter { get; set; } }
+    public class Settings { public bool EnableFrameRateCounter; }
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public Exception ExceptionObject { get; internal set; }
-        public bool Handled { get; set; }
+        public Exception ExceptionObject;
+        public bool Handled;
     }
 
     public class UIElement
     {
         internal Threading.DispatcherTimer Fade;
-        public double Opacity { get; set; } = 1;
+        public double Opacity = 1;
         public event EventHandler<GestureEventArgs> Tap, DoubleTap;
         internal void Touch(bool twice) => (twice ? DoubleTap : Tap)?.Invoke(this, new GestureEventArgs());
     }
@@ -65,7 +65,7 @@ namespace System.Windows
     public class FrameworkElement : UIElement
     {
         internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
-        public Thickness Margin { get; set; }
+        public Thickness Margin;
         public HorizontalAlignment HorizontalAlignment { get; set; }
         public VerticalAlignment VerticalAlignment { get; set; }
         public virtual double ActualHeight => 0;
@@ -224,14 +224,8 @@ namespace WindowsPhone
                 .SelectMany(a => spaces.Select(s => a.GetType(s + "." + name.LocalName))).First(t => t != null);
         }
 
-        static object Value(string text, Type type, XElement element)
-        {
-            var prefixed = text.Split(':');
-            if (type == typeof(Type))
-                return TypeOf(element.GetNamespaceOfPrefix(prefixed[0]) + prefixed[1]);
-            if (type.IsEnum)
-                return Enum.Parse(type, text);
-            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-        }
+        static object Value(string text, Type type, XElement element) => type == typeof(Type)
+            ? TypeOf(element.GetNamespaceOfPrefix(text.Split(':')[0]) + text.Split(':')[1])
+            : type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 }

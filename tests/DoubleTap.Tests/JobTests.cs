@@ -18,8 +18,9 @@ namespace DoubleTap.Tests
             Assert.Same(frame, Application.Current.RootVisual);
             Assert.IsType<MainPage>(frame.Content);
             Assert.Equal("Dark", ThemeManager.Theme);
-            Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
-            Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.ApplicationIdleDetectionMode);
+            var service = PhoneApplicationService.Current;
+            Assert.Equal(IdleDetectionMode.Disabled, service.UserIdleDetectionMode);
+            Assert.Equal(IdleDetectionMode.Disabled, service.ApplicationIdleDetectionMode);
             Assert.Contains("usage: version 1.0, run", app.Output.ToString());
             Assert.Contains("tile \"Nokia Lockscreen\": /Assets/FlipCycleTileSmall.png /Assets/FlipCycleTileMedium.png /Assets/FlipCycleTileLarge.png", app.Output.ToString());
         }
@@ -33,7 +34,7 @@ namespace DoubleTap.Tests
             CultureInfo.DefaultThreadCurrentCulture = culture;
             var before = DateTime.Now.ToString("h:mm");
             using var app = new Started();
-            Assert.Contains(app.Phone.Shown.Split(" at ")[0], new[] { before, DateTime.Now.ToString("h:mm") });
+            Assert.Contains(app.Shown.Split(" at ")[0], new[] { before, DateTime.Now.ToString("h:mm") });
             CultureInfo.DefaultThreadCurrentCulture = null;
         }
 
@@ -41,9 +42,9 @@ namespace DoubleTap.Tests
         public void AtSecondZeroTheLabelShowsTheMinuteAndMoves()
         {
             using var app = new Started();
-            Started.Until(() => !app.Phone.Shown.Contains("(0, 0)"), 61);
-            Assert.StartsWith(DateTime.Now.ToShortTimeString() + " at (20, ", app.Phone.Shown);
-            Assert.InRange(int.Parse(app.Phone.Shown.Split(", ")[1].Split(')')[0]), 0, 800 - 120 - 1);
+            Started.Until(() => !app.Shown.Contains("(0, 0)"), 61);
+            Assert.StartsWith(DateTime.Now.ToShortTimeString() + " at (20, ", app.Shown);
+            Assert.InRange(int.Parse(app.Shown.Split(", ")[1].Split(')')[0]), 0, 800 - 120 - 1);
         }
     }
 }

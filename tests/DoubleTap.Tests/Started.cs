@@ -15,6 +15,7 @@ namespace DoubleTap.Tests
         public readonly StringWriter Output = new StringWriter();
         public readonly Thread Ui;
         public Exception Ended;
+        public string Shown => Phone.Shown;
 
         public Started(bool resume = false)
         {
