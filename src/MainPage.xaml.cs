@@ -29,7 +29,7 @@ namespace DoubleTap
             updateFore.Tick += new EventHandler(updateFore_Tick);
 
             // attach to the Obscured and Unobscured events responsible for pausing/resuming the clock
-            PhoneApplicationFrame rootFrame = Application.Current.RootVisual as PhoneApplicationFrame;
+            PhoneApplicationFrame rootFrame = ((App)Application.Current).RootFrame;
             if (rootFrame != null)
             {
                 rootFrame.Obscured += new EventHandler<ObscuredEventArgs>(rootFrame_Obscured);

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using System.Windows;
 using Microsoft.Phone.Shell;
 using Telerik.Windows.Controls;
@@ -45,6 +46,27 @@ namespace DoubleTap.Tests
             Started.Until(() => !app.Shown.Contains("(0, 0)"), 61);
             Assert.StartsWith(DateTime.Now.ToShortTimeString() + " at (20, ", app.Shown);
             Assert.InRange(int.Parse(app.Shown.Split(", ")[1].Split(')')[0]), 0, 800 - 120 - 1);
+        }
+
+        [Fact]
+        public void LockPausesTheClockAndUnlockRefreshesIt()
+        {
+            using var app = new Started();
+            Started.Until(() => !app.Shown.Contains("(0, 0)"), 61);
+            var locked = app.Shown;
+            app.Phone.Cover(true);
+            Thread.Sleep(61500);
+            Assert.Equal(locked, app.Shown);
+            app.Phone.Cover(false);
+            Started.Until(() => app.Shown.StartsWith(DateTime.Now.ToShortTimeString()));
+        }
+
+        [Fact]
+        public void ResumeRecordsTheActivationAndShowsTheClock()
+        {
+            using var app = new Started(resume: true);
+            Assert.Contains("usage: activation", app.Output.ToString());
+            Assert.Contains(" at ", app.Shown);
         }
     }
 }
