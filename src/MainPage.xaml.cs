@@ -74,8 +74,8 @@ namespace DoubleTap
 
         private void OnTap(object sender, System.Windows.Input.GestureEventArgs e)
         {
-            // Opacity is 1 or 0.4 after the animations, and both round to 1, so only a fully faded
-            // label takes the brighten branch; otherwise the dim animation plays now.
+            // Opacity is 1 or 0.4 after the animations; 0.4 rounds to 0, so a dim label takes the
+            // brighten branch and a bright one dims now.
             if (Math.Round(TimeText.Opacity) == 0)
             {
                 RadFadeAnimation anim = new RadFadeAnimation()

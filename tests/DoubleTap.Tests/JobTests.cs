@@ -68,5 +68,39 @@ namespace DoubleTap.Tests
             Assert.Contains("usage: activation", app.Output.ToString());
             Assert.Contains(" at ", app.Shown);
         }
+
+        [Fact]
+        public void TapDimsThenBrightensForFiveSeconds()
+        {
+            using var app = new Started();
+            app.Phone.Tap(false);
+            Started.Until(() => app.Shown.EndsWith("opacity 0.40"));
+            app.Phone.Tap(false);
+            Started.Until(() => app.Shown.EndsWith("opacity 1.00"));
+            var bright = DateTime.Now;
+            Started.Until(() => app.Shown.EndsWith("opacity 0.40"), 6);
+            Assert.True(DateTime.Now - bright > TimeSpan.FromSeconds(4.5));
+        }
+
+        [Fact]
+        public void DoubleTapEndsTheAppWithNoReport()
+        {
+            using var app = new Started();
+            app.Phone.Tap(true);
+            Assert.True(app.Ui.Join(5000));
+            Assert.IsType<KillException>(app.Ended);
+            Assert.DoesNotContain("report", app.Output.ToString());
+        }
+
+        [Fact]
+        public void AnyOtherExceptionIsReportedAndTheAppGoesOn()
+        {
+            using var app = new Started();
+            app.Phone.Post(_ => throw new InvalidOperationException("lost"), null);
+            Started.Until(() => app.Output.ToString().Contains("report to feedback@mail.example: InvalidOperationException: lost"));
+            app.Phone.Close();
+            Assert.True(app.Ui.Join(5000));
+            Assert.Null(app.Ended);
+        }
     }
 }
