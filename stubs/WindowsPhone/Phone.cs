@@ -117,13 +117,12 @@ namespace Microsoft.Phone.Controls
         public event EventHandler Unobscured;
 
         // Shows the page that the XAML file names as its x:Class.
-        public bool Navigate(Uri source)
+        internal void Navigate(Uri source)
         {
             var app = Application.Current.GetType().Assembly;
             var page = WindowsPhone.Xaml.Read(app, source.OriginalString.TrimStart('/')).Attribute(WindowsPhone.Xaml.X + "Class");
             Content = Activator.CreateInstance(app.GetType(page.Value));
             Navigated?.Invoke(this, new NavigationEventArgs());
-            return true;
         }
 
         internal void Cover(bool obscured)
