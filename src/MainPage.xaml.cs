@@ -21,8 +21,7 @@ namespace DoubleTap
                 {
                     // The vertical range is 800 minus the label height; a label taller than 800
                     // gives a negative bound and Random.Next throws.
-                    double random = 800 - TimeText.ActualHeight;
-                    TimeText.Margin = new Thickness(20, rand.Next(Convert.ToInt32(random)), 0, 0);
+                    TimeText.Margin = new Thickness(20, rand.Next(Convert.ToInt32(800 - TimeText.ActualHeight)), 0, 0);
                 });
             updateFore = new DispatcherTimer();
             updateFore.Interval = TimeSpan.FromSeconds(5);
